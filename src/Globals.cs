@@ -37,7 +37,7 @@ namespace ZalroNo
 			{
 				// If the policy key or its AutoRecord value is missing, a null is dereferenced and
 				// the catch leaves usingPolicy false and MyRegKey on the per-user key.
-				PolKey = Registry.LocalMachine.OpenSubKey(@"\Software\Policies\" +
+				PolKey = Registry.LocalMachine.OpenSubKey(@"Software\Policies\" +
 								"Fabrikam Systems" + @"\" + "RALTAVIO Call Recorder");
 				// Check if the key is there otherwise fall to catch
 				String.IsNullOrEmpty(PolKey.GetValue("AutoRecord").ToString());
@@ -45,7 +45,7 @@ namespace ZalroNo
 				// The writable per-user key is swapped for the read-only policy key, so every
 				// later GetKey reads admin values; usingPolicy keeps CheckKey and SetKey from
 				// writing to it.
-				MyRegKey = Registry.LocalMachine.OpenSubKey(@"\Software\Policies\" +
+				MyRegKey = Registry.LocalMachine.OpenSubKey(@"Software\Policies\" +
 								"Fabrikam Systems" + @"\" + "RALTAVIO Call Recorder");
 			}
 			catch { }
@@ -74,6 +74,7 @@ namespace ZalroNo
 				CheckKey("SpeechToText", "0");
 				CheckKey("SpeechKey", "Not Entered");
 				CheckKey("SpeechLang", "en-us");
+				CheckKey("SpeechUrl", "https://westus.stt.speech.microsoft.com/speech/recognition/conversation/cognitiveservices/v1");
 				CheckKey("SettingsPassword", Dlib.base64Encode("B0CC0ns0l3"));
 				CheckKey("LockSettings", "0");
 			}
@@ -103,6 +104,7 @@ namespace ZalroNo
 						recorder._sttPost = true;
 						recorder.SubscriptionKey = GetKey("SpeechKey");
 						recorder._recoLanguage = GetKey("SpeechLang");
+						recorder.SpeechUrl = GetKey("SpeechUrl");
 						recorder._outfolder = GetKey("Folder");
 					}
 					// Each IN file gets its own task, so these files may be processed concurrently
@@ -136,6 +138,7 @@ namespace ZalroNo
 						recorder._sttPost = true;
 						recorder.SubscriptionKey = GetKey("SpeechKey");
 						recorder._recoLanguage = GetKey("SpeechLang");
+						recorder.SpeechUrl = GetKey("SpeechUrl");
 						recorder._outfolder = GetKey("Folder");
 					}
 					// Unlike the IN files, all TTS files are handled one after another inside a
