@@ -343,7 +343,7 @@ namespace ZalroNo
 
         private void settingsPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            Globals.CheckKey("SettingsPassword", Dlib.base64Encode(settingsPassword.Password));
+            Globals.SetKey("SettingsPassword", Dlib.base64Encode(settingsPassword.Password));
         }
     }
 }
