@@ -81,7 +81,6 @@ namespace ZalroNo
         {
             match = searchText.Text;
             searchButton.IsEnabled = false;
-            mainTimer.Start();
             try
             {
                 fnd = new ConcurrentBag<string>();
@@ -114,13 +113,18 @@ namespace ZalroNo
                                     ts.Add(fileToSearch);
                                     System.Threading.Interlocked.Increment(ref searched);
                                 }
-                                catch { }
+                                catch
+                                {
+                                    ts.Add(t);
+                                    System.Threading.Interlocked.Increment(ref searched);
+                                }
                             });
                     }
                     catch { }
                 });
             }
             catch { }
+            mainTimer.Start();
         }
 
         private void playButton_Click(object sender, RoutedEventArgs e)
