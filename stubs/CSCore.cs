@@ -24,7 +24,7 @@ namespace CSCore.CoreAudioAPI
 			{
 				return enumerator.EnumerateAudioEndPoints((NAudio.CoreAudioApi.DataFlow)dataFlow,
 						(NAudio.CoreAudioApi.DeviceState)stateMask)
-					.Select(device => new MMDevice { FriendlyName = device.FriendlyName }).ToList();
+					.Select(device => { using (device) return new MMDevice { FriendlyName = device.FriendlyName }; }).ToList();
 			}
 		}
 	}
