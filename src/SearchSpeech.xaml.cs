@@ -110,10 +110,9 @@ namespace ZalroNo
                                     {
                                         fnd.Add(fileToSearch.Replace("TTS.txt", ".mp3"));
                                     }
-                                    ts.Add(fileToSearch);
-                                    System.Threading.Interlocked.Increment(ref searched);
                                 }
-                                catch
+                                catch { }
+                                finally
                                 {
                                     ts.Add(t);
                                     System.Threading.Interlocked.Increment(ref searched);
