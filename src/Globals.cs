@@ -112,13 +112,12 @@ namespace ZalroNo
 					foreach (var oldfile in Directory.GetFiles(GetKey("Folder"), "*IN.wav"))
 					{
 						// Do a background process of anything in the folder
-						var bob = Task.Factory.StartNew(() =>
+						Task.Factory.StartNew(() =>
 						{
-							string currentfile = oldfile;
 							Console.WriteLine("Post processing " + oldfile);
 							// The recorder gets the base path, e.g. "C:\Rec\call7IN.wav" becomes
 							// "C:\Rec\call7".
-							recorder.ProcessFile(currentfile.Replace("IN.wav", ""));
+							recorder.ProcessFile(oldfile.Replace("IN.wav", ""));
 						});
 					}
 				}
@@ -143,16 +142,15 @@ namespace ZalroNo
 					}
 					// Unlike the IN files, all TTS files are handled one after another inside a
 					// single task.
-					var bob = Task.Factory.StartNew(() =>
+					Task.Factory.StartNew(() =>
 					{
 						foreach (var oldfile in Directory.GetFiles(GetKey("Folder"), "*TTS.wav"))
 
 						{
-							string currentfile = oldfile;
 							Console.WriteLine("Post processing " + oldfile);
 							// The base path is passed, e.g. "C:\Rec\call7TTS.wav" becomes
 							// "C:\Rec\call7".
-							recorder.ProcessTTS(currentfile.Replace("TTS.wav", ""));
+							recorder.ProcessTTS(oldfile.Replace("TTS.wav", ""));
 						}
 					});
 				}
