@@ -19,7 +19,7 @@ namespace ZalroNo
     public partial class SearchSpeech : Window
     {
         List<string> tosearch = new List<string>();
-        ConcurrentBag<string> ts = new ConcurrentBag<string>();
+        ConcurrentBag<string> searchedFiles = new ConcurrentBag<string>();
         ConcurrentBag<string> fnd = new ConcurrentBag<string>();
         Timer mainTimer = new Timer();
         int searched;
@@ -45,11 +45,11 @@ namespace ZalroNo
         {
             try
             {
-                if (tosearch.Count == ts.Count)
+                if (tosearch.Count == searchedFiles.Count)
                 {
                     mainTimer.Stop();
                     this.Dispatcher.BeginInvoke(new Action(() => {
-                        pgBar.Value = Convert.ToDouble(searched);
+                        pgBar.Value = searched;
                         searchList.ItemsSource = fnd.ToList();
                         System.Windows.MessageBox.Show("Search is Complete");
                         searchButton.IsEnabled = true;
@@ -59,7 +59,7 @@ namespace ZalroNo
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        pgBar.Value = Convert.ToDouble(searched);
+                        pgBar.Value = searched;
                         searchList.ItemsSource = fnd.ToList();
                     }));
                 }
@@ -84,7 +84,7 @@ namespace ZalroNo
             try
             {
                 fnd = new ConcurrentBag<string>();
-                ts = new ConcurrentBag<string>();
+                searchedFiles = new ConcurrentBag<string>();
                 searched = 0;
                 tosearch.Clear();
                 foreach (string m in Directory.GetFiles(Globals.GetKey("Folder"), "*.txt"))
@@ -95,17 +95,16 @@ namespace ZalroNo
                     }
                     catch { }
                 }
-                pgBar.Maximum = Convert.ToDouble(tosearch.Count);
+                pgBar.Maximum = tosearch.Count;
                 Task.Factory.StartNew(() =>
                 {
                     try
                     {
                         Parallel.ForEach(tosearch, new ParallelOptions { MaxDegreeOfParallelism = 16 },
-                            t =>
+                            fileToSearch =>
                             {
                                 try
                                 {
-                                    string fileToSearch = t;
                                     if (Dlib.GetFileContents(fileToSearch).ToUpper().Contains(match.ToUpper()))
                                     {
                                         fnd.Add(fileToSearch.Replace("TTS.txt", ".mp3"));
@@ -114,7 +113,7 @@ namespace ZalroNo
                                 catch { }
                                 finally
                                 {
-                                    ts.Add(t);
+                                    searchedFiles.Add(fileToSearch);
                                     System.Threading.Interlocked.Increment(ref searched);
                                 }
                             });
