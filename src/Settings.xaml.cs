@@ -73,7 +73,7 @@ namespace ZalroNo
                 catch { }
                 speechKey.Text = Globals.GetKey("SpeechKey");
                 speechLang.SelectedItem = Globals.GetKey("SpeechLang");
-                try { string FV = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion; verText.Text = FV; } catch { }
+                try { verText.Text = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion; } catch { }
                 try // Group Policy disables editing
                 {
                     if (Globals.usingPolicy)
@@ -190,10 +190,9 @@ namespace ZalroNo
         {
             try
             {
-                CheckBox cb = (e.OriginalSource) as CheckBox;
+                CheckBox cb = e.OriginalSource as CheckBox;
                 if (cb == null) { return; }
-                string name = cb.Name;
-                switch (name)
+                switch (cb.Name)
                 {
                     case "autoRecord":
                         if (cb.IsChecked == true)
