@@ -129,11 +129,11 @@ namespace ZalroNo
                 speakCombo.Items.Clear();
                 using (WasapiCapture capture = new WasapiCapture())
                 {
-                    foreach (MMDevice capDevice in new MMDeviceEnumerator().EnumAudioEndpoints(DataFlow.Render, DeviceState.Active))
+                    foreach (MMDevice renderDevice in new MMDeviceEnumerator().EnumAudioEndpoints(DataFlow.Render, DeviceState.Active))
                     {
                         try
                         {
-                            speakCombo.Items.Add(capDevice.FriendlyName.Split(',')[0]);
+                            speakCombo.Items.Add(renderDevice.FriendlyName.Split(',')[0]);
                         }
                         catch { }
                     }
@@ -177,11 +177,11 @@ namespace ZalroNo
             catch { }
         }
 
-        private void setCheckBox(ref CheckBox cb, String chk)
+        private void setCheckBox(ref CheckBox cb, String keyname)
         {
             try
             {
-                if (Globals.GetKey(chk) == "1") { cb.IsChecked = true; } else { cb.IsChecked = false; }
+                if (Globals.GetKey(keyname) == "1") { cb.IsChecked = true; } else { cb.IsChecked = false; }
             }
             catch { }
         }
