@@ -56,7 +56,7 @@ namespace DRRecording
 			try
 			{
 				string wav = basename + "TTS.wav";
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SpeechUrl + "?language=" + _recoLanguage + "&format=simple");
+				WebRequest request = WebRequest.Create(SpeechUrl + "?language=" + _recoLanguage + "&format=simple");
 				request.Method = "POST";
 				request.Headers["Ocp-Apim-Subscription-Key"] = SubscriptionKey;
 				request.ContentType = "audio/wav; codec=audio/pcm; samplerate=16000";
